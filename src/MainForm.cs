@@ -74,6 +74,7 @@ namespace GartaRel
 
             try
             {
+                XmlConfigurator.Configure();
                 InitializeComponent();
                 Shown += new EventHandler(MainForm_Shown);
                 FormClosing += new FormClosingEventHandler(MainForm_FormClosing);
@@ -1668,6 +1669,8 @@ namespace GartaRel
 
             dataGrid.RowsAdded += new DataGridViewRowsAddedEventHandler(DataGridView_RowsAdded);
             dataGrid.RowsRemoved += new DataGridViewRowsRemovedEventHandler(DataGridView_RowsRemoved);
+            // Mono raises no RowsAdded for bound rows, so the count also follows the list itself.
+            m_dataGridLines.ListChanged += delegate { DataGridView_RowsAdded(null, null); };
             dataGrid.ContextMenuStrip = m_contextMenu;
             dataGrid.MouseDown += new MouseEventHandler(dataGridView_MouseDown);
             dataGrid.DataError += new DataGridViewDataErrorEventHandler(dataGridView_DataError);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO.Ports;
 using System.Linq;
 using System.Windows.Forms;
-using GartaRel.SupportCode;
 using GartaRel.Properties;
 using System.ComponentModel;
 using System.IO;

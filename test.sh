@@ -1,0 +1,7 @@
+#!/bin/bash
+# Builds the program, the pump stand-in's preload library and the tests, then runs the tests
+# under Mono in a virtual X display.
+set -e
+cd "$(dirname "$0")"
+dotnet build tests/GartaRel.Tests.csproj
+xvfb-run -a mono "$HOME/.nuget/packages/nunit.consolerunner/3.16.3/tools/nunit3-console.exe" tests/bin/Debug/net48/GartaRel.Tests.dll --noresult
