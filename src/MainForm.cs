@@ -47,7 +47,7 @@ namespace GartaRel
         private static ContextMenuStrip m_contextMenu;
         private BackgroundWorker backgroundWorker;
         private StreamReader scriptFile;
-        private bool allDriversFinished;
+        private bool allDriversFinished = true; // no run yet, so a step that runs no driver can stop
         public int maxGridLines;
         private ScriptManager m_scriptManager;
         private long m_iterationsCount = 0;

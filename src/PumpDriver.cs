@@ -932,7 +932,15 @@ namespace GartaRel
                             }
                             break;
                         }
-                        RunTransToCompletion(loopTrans);
+                        // A VERIFY row in the block is checked again, not sent to the pump.
+                        if (loopTrans.IsSpecialCommand)
+                        {
+                            ProcessSpecialCommand(loopTrans);
+                        }
+                        else
+                        {
+                            RunTransToCompletion(loopTrans);
+                        }
                         if (PumpTransactionEvent != null)
                         {
                             PumpTransactionEvent(this, new PumpTransactionEventArgs(loopTrans.GridIndex, loopTrans.Status, loopTrans.Response));

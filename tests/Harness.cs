@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -16,6 +17,8 @@ namespace GartaRel.Tests
     public class Harness
     {
         public static MainForm Window;
+        public static string PumpPort = "/tmp/ttyPUMPtest" + Process.GetCurrentProcess().Id;
+        static Process m_standIn;
         public static string StartScript, StartTotalLines, StartComLabel;
         public static int StartRows;
 
@@ -25,9 +28,14 @@ namespace GartaRel.Tests
             Directory.SetCurrentDirectory(TestContext.CurrentContext.TestDirectory);
             StartScript = Path.GetFullPath("start.txt");
             File.WriteAllText(StartScript, "1\t\t`ZR\t\t1\t\tinit\t\t\n2\t\t`A100R\t\t1\t\tmove\t\t\n3\t\t`?\t\t1\t\tpos\t\t\n");
+            m_standIn = Process.Start("python3", "../../../../stubs/pump_standin.py " + PumpPort);
+            for (int i = 0; i < 100 && !File.Exists(PumpPort); i++)
+            {
+                Thread.Sleep(50);
+            }
             var settings = Properties.Settings.Default;
             settings.LastScriptFilePath = StartScript;
-            settings.LastUsedComPort = "/nonexistent/ttyNONE";
+            settings.LastUsedComPort = PumpPort;
             settings.LastUsedBaudRate = 9600;
             settings.LastUsedDevAddr = "1";
             settings.Save();
@@ -53,6 +61,7 @@ namespace GartaRel.Tests
         public void Stop()
         {
             Window.BeginInvoke(new MethodInvoker(() => Application.ExitThread()));
+            m_standIn.Kill();
         }
 
         public static T Ui<T>(Func<T> f)
@@ -69,6 +78,51 @@ namespace GartaRel.Tests
         public static void Click(string name)
         {
             Window.BeginInvoke(new MethodInvoker(() => Find<Button>(name).PerformClick()));
+        }
+
+        public static T Field<T>(object target, string name)
+        {
+            var type = target as Type ?? target.GetType();
+            return (T)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance).GetValue(target is Type ? null : target);
+        }
+
+        /// <summary>Fills the grid with rows of (command, address), all enabled.</summary>
+        public static void SetGrid(params string[] rows)
+        {
+            Ui(() =>
+            {
+                Window.m_dataGridLines.Clear();
+                for (int i = 0; i < rows.Length; i += 2)
+                {
+                    Window.m_dataGridLines.Add(new DataGridLine(i / 2 + 1, rows[i], rows[i + 1]));
+                }
+            });
+        }
+
+        public static string Status(int row)
+        {
+            return Ui(() => Window.m_dataGridLines[row].Status + " : " + Window.m_dataGridLines[row].Response);
+        }
+
+        /// <summary>Clicks a button that starts a run and waits until the window is idle again.</summary>
+        public static void Run(string button)
+        {
+            Click(button);
+            WaitForIdle();
+        }
+
+        /// <summary>Waits until no run is under way and the window's buttons are back.</summary>
+        public static void WaitForIdle()
+        {
+            WaitFor(() => Find<GroupBox>("groupBoxFile").Enabled && Find<Button>("buttonSendString").Enabled && Field<object>(Window, "m_dispatcher") == null, "the run to end", 60000);
+        }
+
+        /// <summary>Sends one string from the Single String box and returns the status box.</summary>
+        public static string Send(string command)
+        {
+            Ui(() => Find<TextBox>("textBoxCmdString").Text = command);
+            Run("buttonSendString");
+            return Ui(() => Find<TextBox>("textBoxStatus").Text);
         }
 
         public static T Find<T>(string name) where T : Control
@@ -88,7 +142,7 @@ namespace GartaRel.Tests
             {
                 if (DateTime.Now > end)
                 {
-                    Assert.Fail("timed out waiting for " + what);
+                    Assert.Fail("timed out waiting for " + what + "; open: " + string.Join(", ", Ui(() => Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + " " + f.Text).ToArray())));
                 }
                 Thread.Sleep(50);
             }

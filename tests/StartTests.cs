@@ -12,7 +12,7 @@ namespace GartaRel.Tests
         {
             Assert.AreEqual(3, StartRows);
             Assert.AreEqual("Total lines: 3", StartTotalLines);
-            Assert.AreEqual("/nonexistent/ttyNONE:9600:Addr. 1", StartComLabel);
+            Assert.AreEqual(PumpPort + ":9600:Addr. 1", StartComLabel);
         }
 
         [Test]

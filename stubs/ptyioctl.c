@@ -1,0 +1,34 @@
+/*
+ * Stand-in helper for the pump stand-in (not part of the program): an LD_PRELOAD library that
+ * lets Mono's SerialPort open a pseudo-terminal. Mono sets DTR and RTS with the modem-line
+ * ioctls, which a pseudo-terminal refuses with ENOTTY; for just those four requests this
+ * reports success (TIOCMGET gives 0). Every other call goes through unchanged.
+ */
+#define _GNU_SOURCE
+#include <dlfcn.h>
+#include <errno.h>
+#include <stdarg.h>
+#include <sys/ioctl.h>
+
+int ioctl(int fd, unsigned long request, ...)
+{
+    static int (*real_ioctl)(int, unsigned long, ...);
+    va_list args;
+    void *arg;
+    int result;
+
+    va_start(args, request);
+    arg = va_arg(args, void *);
+    va_end(args);
+    if (!real_ioctl)
+        real_ioctl = (int (*)(int, unsigned long, ...))dlsym(RTLD_NEXT, "ioctl");
+    result = real_ioctl(fd, request, arg);
+    if (result == -1 && errno == ENOTTY &&
+        (request == TIOCMGET || request == TIOCMSET || request == TIOCMBIS || request == TIOCMBIC))
+    {
+        if (request == TIOCMGET && arg)
+            *(int *)arg = 0;
+        return 0;
+    }
+    return result;
+}

@@ -1,0 +1,224 @@
+using System.Drawing;
+using System.IO.Ports;
+using System.Threading;
+using System.Windows.Forms;
+using NUnit.Framework;
+using static GartaRel.Tests.Harness;
+
+namespace GartaRel.Tests
+{
+    /// <summary>
+    /// The jobs that talk to the pumps (J5 to J10), through the window and the pump stand-in.
+    /// </summary>
+    public class PumpJobTests
+    {
+        static ComSetupForm Setup
+        {
+            get { return Field<ComSetupForm>(typeof(MainForm), "m_formComSetup"); }
+        }
+
+        static void SetDevAddr(string addr)
+        {
+            Ui(() => Properties.Settings.Default.LastUsedDevAddr = addr);
+        }
+
+        static void Check(string box, bool value)
+        {
+            Ui(() => Find<CheckBox>(box).Checked = value);
+        }
+
+        [SetUp]
+        public void Reset()
+        {
+            SetDevAddr("1");
+            Check("checkBoxAutoRun", true);
+            Check("checkBoxStopOnError", false);
+            Check("checkBoxLoopForever", false);
+            Check("cbRunParallel", false);
+        }
+
+        [Test]
+        public void SendStringShowsOkBusyAndData()
+        {
+            Assert.AreEqual("OK : ", Send("Z"));
+            Assert.AreEqual(Color.Green, Ui(() => Find<TextBox>("textBoxStatus").BackColor));
+            Ui(() => Find<TextBox>("textBoxCmdString").Text = "A1000");
+            Click("buttonSendString");
+            WaitFor(() => Find<TextBox>("textBoxStatus").Text == "Busy : " && Find<TextBox>("textBoxStatus").BackColor == Color.Yellow, "Busy");
+            WaitForIdle();
+            Assert.AreEqual("OK : ", Ui(() => Find<TextBox>("textBoxStatus").Text));
+            Check("checkBoxAutoRun", false);
+            Assert.AreEqual("OK : 1000", Send("?"));
+        }
+
+        [Test]
+        public void SendStringFailuresShowRed()
+        {
+            Assert.AreEqual("Failed : Invalid Command", Send("X"));
+            Assert.AreEqual(Color.Red, Ui(() => Find<TextBox>("textBoxStatus").BackColor));
+            SetDevAddr("9");
+            Assert.AreEqual("Failed : Timed out", Send("Z"));
+            SetDevAddr("1");
+            SerialPort port = Setup.serialPort;
+            port.Close();
+            Assert.AreEqual("Failed : Port closed", Send("Z"));
+            Ui(() => Setup.InitDeviceCom());
+            Assert.AreEqual("OK : ", Send("Z"));
+        }
+
+        [Test]
+        public void TerminateWhenIdleStopsEveryPump()
+        {
+            SetDevAddr("_");
+            Send("Z");
+            Send("A3000");
+            Thread.Sleep(300);
+            Click("buttonTerminate");
+            Thread.Sleep(300);
+            SetDevAddr("2");
+            Check("checkBoxAutoRun", false);
+            string stopped = Send("?");
+            Thread.Sleep(300);
+            Assert.AreEqual(stopped, Send("?"));
+            Assert.AreNotEqual("OK : 3000", stopped);
+        }
+
+        [Test]
+        public void SetupCommunicationReopensPortAndSavesSettings()
+        {
+            Click("buttonSetUpCom");
+            WaitFor(() => Setup.Visible, "the setup dialog");
+            Ui(() => { Setup.SetBaudRate("19200"); Setup.SetDevAddr("2"); });
+            Ui(() => ((Button)Setup.Controls["buttonOK"]).PerformClick());
+            Assert.IsFalse(Ui(() => Setup.Visible));
+            Assert.AreEqual(PumpPort + ":19200:Addr. 2", Ui(() => Find<Label>("lblComSettings").Text));
+            Assert.IsTrue(Setup.serialPort.IsOpen);
+            Assert.AreEqual(19200, Setup.serialPort.BaudRate);
+            Properties.Settings.Default.Reload();
+            Assert.AreEqual(19200, Properties.Settings.Default.LastUsedBaudRate);
+            Assert.AreEqual("2", Properties.Settings.Default.LastUsedDevAddr);
+
+            Click("buttonSetUpCom");
+            WaitFor(() => Setup.Visible, "the setup dialog");
+            Ui(() => Setup.SetComPort("/nonexistent/ttyNONE"));
+            Ui(() => ((Button)Setup.Controls["buttonOK"]).PerformClick());
+            Assert.IsFalse(Setup.serialPort.IsOpen);
+
+            Click("buttonSetUpCom");
+            WaitFor(() => Setup.Visible, "the setup dialog");
+            Ui(() => { Setup.SetComPort(PumpPort); Setup.SetBaudRate("9600"); Setup.SetDevAddr("1"); });
+            Ui(() => ((Button)Setup.Controls["buttonOK"]).PerformClick());
+            Assert.IsTrue(Setup.serialPort.IsOpen);
+        }
+
+        [Test]
+        public void AutoRunRunsRowsWithVerifyAndLoop()
+        {
+            SetGrid("ZR", "1", "A1500R", "1", "?", "1", "\"VERIFY,1500\"", "1", "D500R", "1", "\"LOOP,2,2\"", "1", "X", "1");
+            Ui(() => Window.m_dataGridLines[6].Enabled = false);
+            Run("buttonStartGrid");
+            Assert.AreEqual("OK : 1500", Status(2));
+            Assert.AreEqual("OK : ", Status(3));
+            Assert.AreEqual("OK : ", Status(4));
+            Assert.AreEqual(" : ", Status(6));
+            Check("checkBoxAutoRun", false);
+            Assert.AreEqual("OK : 1000", Send("?"));
+        }
+
+        [Test]
+        public void AutoRunVerifyMismatchStopsOnError()
+        {
+            Check("checkBoxStopOnError", true);
+            SetGrid("ZR", "1", "?", "1", "\"VERIFY,999\"", "1", "A10R", "1");
+            Run("buttonStartGrid");
+            Assert.AreEqual("Failed : ", Status(2));
+            Assert.AreEqual(Color.Red, Ui(() => Find<DataGridView>("dataGrid").Rows[2].DefaultCellStyle.BackColor));
+            Assert.AreEqual(" : ", Status(3));
+        }
+
+        [Test]
+        public void AutoRunRepeatForeverUntilStop()
+        {
+            Check("checkBoxLoopForever", true);
+            SetGrid("ZR", "1", "A200R", "1");
+            Click("buttonStartGrid");
+            WaitFor(() => Find<Label>("lblIterationsCount").Text == "Total iterations: 2", "two iterations");
+            Click("buttonStopGrid");
+            WaitForIdle();
+            Assert.AreEqual("OK : ", Status(1));
+        }
+
+        [Test]
+        public void AutoRunTerminateEndsTheRun()
+        {
+            SetGrid("ZR", "1", "A3000R", "1", "?", "1");
+            Click("buttonStartGrid");
+            WaitFor(() => Window.m_dataGridLines[1].Status == "Busy", "the move");
+            Click("buttonGridTerminate");
+            WaitForIdle();
+            Assert.AreEqual("Terminated : ", Status(1));
+            Assert.AreEqual(" : ", Status(2));
+        }
+
+        [Test]
+        public void AutoRunParallelInterleavesAddresses()
+        {
+            Check("cbRunParallel", true);
+            SetGrid("ZR", "1", "ZR", "2", "A300R", "1", "A600R", "2", "?", "1", "?", "2", "\"LOOP,1,2\"", "2");
+            Run("buttonStartGrid");
+            Assert.AreEqual("OK : 300", Status(4));
+            Assert.AreEqual("OK : 600", Status(5));
+            Assert.AreEqual("Failed : Not supported in parallel mode.", Status(6));
+        }
+
+        [Test]
+        public void SingleStepRunsOneRowAndMovesOn()
+        {
+            SetGrid("ZR", "1", "A700R", "1", "?", "1", "\"VERIFY,700\"", "1", "\"LOOP,9,2\"", "1");
+            Ui(() => Call(Window, "DataGridView_CellClick", null, new DataGridViewCellEventArgs(1, 0)));
+            for (int row = 0; row < 3; row++)
+            {
+                Run("buttonGridSingleStep");
+                Assert.AreEqual("OK : ", Status(row).Substring(0, 5), "row " + row);
+            }
+            Assert.AreEqual("OK : 700", Status(2));
+            Assert.AreEqual(" : ", Status(3));
+            Run("buttonGridSingleStep");
+            Assert.AreEqual("OK : ", Status(3));
+            Run("buttonGridSingleStep");
+            Assert.AreEqual("Failed : Invalid range", Status(4));
+        }
+
+        [Test]
+        public void DoubleClickStepsLoopRow()
+        {
+            SetGrid("ZR", "1", "P100R", "1", "\"LOOP,2,3\"", "1", "?", "1");
+            Window.BeginInvoke(new MethodInvoker(() => Call(Window, "DataGridView_CellMouseDoubleClick", null, new DataGridViewCellMouseEventArgs(1, 0, 0, 0, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0)))));
+            WaitForIdle();
+            Assert.AreEqual("OK : ", Status(0));
+            Ui(() => Call(Window, "DataGridView_CellClick", null, new DataGridViewCellEventArgs(1, 2)));
+            Window.BeginInvoke(new MethodInvoker(() => Call(Window, "DataGridView_CellMouseDoubleClick", null, new DataGridViewCellMouseEventArgs(1, 2, 0, 0, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0)))));
+            WaitForIdle();
+            Assert.AreEqual("OK : ", Status(1));
+            Check("checkBoxAutoRun", false);
+            Assert.AreEqual("OK : 300", Send("?"));
+        }
+    
+
+        [Test]
+        public void ReplyDecodingTakesDataAndSkipsJunk()
+        {
+            PumpDriver driver = Ui(() => new PumpDriver());
+            var trans = new PumpTransaction(0, 0, "?", "1");
+            Call(driver, "ProcessResponse", trans, "\u00ff/0`1234\u0003\r");
+            Assert.AreEqual("OK : 1234", trans.Status + " : " + trans.Response);
+            trans = new PumpTransaction(0, 0, "A5000R", "1");
+            Call(driver, "ProcessResponse", trans, "junk/0C\u0003\r");
+            Assert.AreEqual("Failed : Invalid Argument", trans.Status + " : " + trans.Response);
+            trans = new PumpTransaction(0, 0, "A5R", "1");
+            Call(driver, "ProcessResponse", trans, "/0@\u0003\r");
+            Assert.AreEqual("Busy", trans.Status);
+            Assert.IsFalse(trans.Completed);
+        }
+    }
+}
