@@ -1184,7 +1184,8 @@ namespace GartaRel
         {
             try
             {
-                m_row++;
+                // m_row may point past the end after rows were deleted.
+                m_row = Math.Min(m_row, m_dataGridLines.Count - 1) + 1;
                 if (dataGrid.RowCount > 0)
                 {
                     m_dataGridLines.Insert(m_row, new DataGridLine(dataGrid.CurrentCell.RowIndex, "", "1", "", "", true, ""));
@@ -1396,7 +1397,7 @@ namespace GartaRel
 
             // This chain is separate from the load chain above. A status matches at most one
             // branch overall, because the strings differ.
-            if (e.Status == "file saving started")
+            if (e.Status == "saving file started")
             {
                 pictureBox1.Visible = true;
                 groupBoxEdit.Enabled = false;
@@ -1405,7 +1406,7 @@ namespace GartaRel
                 lblOpsStatus.Text = "Saving script file...";
                 lblOpsStatus.Visible = true;
             }
-            else if (e.Status == "file saving stopped")
+            else if (e.Status == "saving file stopped")
             {
                 pictureBox1.Hide();
                 lblOpsStatus.Hide();

@@ -125,6 +125,33 @@ namespace GartaRel.Tests
             return Ui(() => Find<TextBox>("textBoxStatus").Text);
         }
 
+        static Form WaitForForm(string typeName)
+        {
+            Form form = null;
+            WaitFor(() => (form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == typeName && f.Visible)) != null, typeName);
+            return form;
+        }
+
+        /// <summary>Types a path into the open or save dialog and clicks its button.</summary>
+        public static void AnswerFileDialog(string path, string button)
+        {
+            Form dialog = WaitForForm("DialogForm");
+            Window.BeginInvoke(new MethodInvoker(() =>
+            {
+                dialog.Controls.OfType<ComboBox>().Where(c => c.GetType() == typeof(ComboBox)).ElementAt(1).Text = path;
+                dialog.Controls.OfType<Button>().First(b => b.Text == button).PerformClick();
+            }));
+        }
+
+        /// <summary>Clicks a button of the message box on screen and returns its text.</summary>
+        public static string AnswerMessageBox(string button)
+        {
+            Form box = WaitForForm("MessageBoxForm");
+            string text = string.Join(" ", box.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(box)));
+            box.Invoke(new MethodInvoker(() => box.Controls.OfType<Button>().First(b => b.Text == button).PerformClick()));
+            return text;
+        }
+
         public static T Find<T>(string name) where T : Control
         {
             return (T)Window.Controls.Find(name, true).First();
