@@ -38,9 +38,8 @@ namespace GartaRel
             this.textBoxLog.Multiline = true;
             this.textBoxLog.Name = "textBoxLog";
             this.textBoxLog.ReadOnly = true;
-            this.textBoxLog.ScrollBars = System.Windows.Forms.ScrollBars.Both;
+            this.textBoxLog.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
             this.textBoxLog.TabIndex = 0;
-            this.textBoxLog.WordWrap = false;
             // 
             // ComLogFileViewerForm
             // 

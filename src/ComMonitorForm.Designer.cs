@@ -62,7 +62,7 @@ namespace GartaRel
             this.comMonitorGrid.Location = new System.Drawing.Point(12, 2);
             this.comMonitorGrid.Name = "comMonitorGrid";
             this.comMonitorGrid.ReadOnly = true;
-            this.comMonitorGrid.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
+            this.comMonitorGrid.ScrollBars = System.Windows.Forms.ScrollBars.None;
             this.comMonitorGrid.Size = new System.Drawing.Size(352, 175);
             this.comMonitorGrid.TabIndex = 0;
             // 

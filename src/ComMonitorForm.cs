@@ -113,15 +113,19 @@ namespace GartaRel
 
         private void RunStateEvent_handler(object sender, RunStateEventArgs e)
         {
+            if (m_formClosing == true)
+            {
+                return;
+            }
 
-            // The controls are disabled only for the exact status "running"; any other status
-            // enables them again.
-            if (e.Status == "running")
+            // The controls are disabled while a grid run or a single string is under way, and
+            // enabled again when it stops.
+            if (e.Status == "grid started" || e.Status == "single string started")
             {
                 setControlsEnabled(false);
             }
 
-            else
+            else if (e.Status == "grid stopped" || e.Status == "single string stopped")
             {
                 setControlsEnabled(true);
             }
