@@ -134,6 +134,16 @@ namespace GartaRel
 
         private void AdminModeChangedEvent_handler(object sender, RunStateEventArgs e)
         {
+            if (m_formClosing == true)
+            {
+                return;
+            }
+            // Raised on the main form's thread; the grid belongs to this form's own thread.
+            if (comMonitorGrid.InvokeRequired)
+            {
+                this.Invoke(new MainForm.AdminModeChangedEventHandler(AdminModeChangedEvent_handler), sender, e);
+                return;
+            }
             // Guards against the event arriving before the columns have been added in the
             // constructor.
             if (comMonitorGrid.Columns.Count > 0)
