@@ -21,13 +21,11 @@ namespace GartaRel
         /// </summary>
         public SerialPort serialPort = new SerialPort();
 
-        private MainForm m_mainForm;
         private bool m_hideOnClose;
 
         public ComSetupForm(MainForm mainForm, bool hideOnClose)
         {
             InitializeComponent();
-            m_mainForm = mainForm;
             m_hideOnClose = hideOnClose;
             comboBoxComPort.Items.AddRange(InstalledComPorts);
             FormClosing += new FormClosingEventHandler(ComSetupForm_FormClosing);
