@@ -138,12 +138,6 @@ namespace GartaRel
             {
                 return;
             }
-            // Raised on the main form's thread; the grid belongs to this form's own thread.
-            if (comMonitorGrid.InvokeRequired)
-            {
-                this.Invoke(new MainForm.AdminModeChangedEventHandler(AdminModeChangedEvent_handler), sender, e);
-                return;
-            }
             // Guards against the event arriving before the columns have been added in the
             // constructor.
             if (comMonitorGrid.Columns.Count > 0)
@@ -223,8 +217,8 @@ namespace GartaRel
                 return;
             }
 
-            // Only calls from another thread are marshalled to UpdateGrid; an event raised on the
-            // UI thread itself is dropped.
+            // Calls from another thread are marshalled to UpdateGrid; an event raised on the UI
+            // thread itself is shown at once.
             if (comMonitorGrid.InvokeRequired)
             {
                 try
@@ -242,6 +236,10 @@ namespace GartaRel
                     MessageBox.Show(m_mainForm, exceptionMessage, "System Error");
 
                 }
+            }
+            else
+            {
+                UpdateGrid(e);
             }
 
         }

@@ -1308,21 +1308,9 @@ namespace GartaRel
             {
                 if (cbShowComMonitor.Checked == true)
                 {
-                    // The monitor runs its own message loop on a separate thread. This keeps it
-                    // responsive while the main thread is blocked in DoEvents wait loops.
-                    m_comFormThread = new Thread(() =>         
-                    {
-                        ComMonitorForm comMonitorForm = new ComMonitorForm(this, m_formComSetup);
-                        comMonitorForm.FormClosed += new FormClosedEventHandler(ComMonitor_FormClosed);
-                        Application.Run(comMonitorForm);
-                    }
-
-                    );
-
-                    // Windows Forms needs a single-threaded apartment, and this must be set before
-                    // Start.
-                    m_comFormThread.SetApartmentState(ApartmentState.STA);
-                    m_comFormThread.Start();
+                    ComMonitorForm comMonitorForm = new ComMonitorForm(this, m_formComSetup);
+                    comMonitorForm.FormClosed += new FormClosedEventHandler(ComMonitor_FormClosed);
+                    comMonitorForm.Show();
 
                 }
                 else
