@@ -885,6 +885,8 @@ namespace GartaRel
             // Column CMD_COLUMN starting with 1.
             try
             {
+                // m_row may point past the end after rows were deleted.
+                m_row = Math.Min(m_row, m_dataGridLines.Count - 1);
                 if (m_dataGridLines[m_row].Enabled == false) return;
 
                 foreach (DataGridViewRow dr in dataGrid.Rows)
@@ -1373,6 +1375,8 @@ namespace GartaRel
             }
             else if (e.Status == "file loaded")
             {
+                // A newly loaded script steps from its first row.
+                m_row = 0;
                 pictureBox1.Hide();
                 lblOpsStatus.Hide();
                 btnCancelFileLoad.Visible = false;

@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.IO;
 using System.IO.Ports;
 using System.Threading;
 using System.Windows.Forms;
@@ -187,6 +188,22 @@ namespace GartaRel.Tests
             Assert.AreEqual("OK : ", Status(3));
             Run("buttonGridSingleStep");
             Assert.AreEqual("Failed : Invalid range", Status(4));
+        }
+
+        [Test]
+        public void SingleStepAfterOpenAndDeleteRunsACurrentRow()
+        {
+            SetGrid("A1R", "1", "A2R", "1", "A3R", "1", "A4R", "1");
+            Ui(() => Call(Window, "DataGridView_CellClick", null, new DataGridViewCellEventArgs(1, 3)));
+            File.WriteAllText("step.txt", "1\t\t`ZR\t\t1\t\t\t\t\n2\t\t`A700R\t\t1\t\t\t\t\n3\t\t`?\t\t1\t\t\t\t\n");
+            ScriptFileTests.Open("step.txt", 3);
+            Run("buttonGridSingleStep");
+            Assert.AreEqual("OK : ", Status(0));
+            Ui(() => { Find<DataGridView>("dataGrid").CurrentCell = Find<DataGridView>("dataGrid").Rows[2].Cells[1]; Call(Window, "DataGridView_CellClick", null, new DataGridViewCellEventArgs(1, 2)); });
+            Click("buttonDeleteRow");
+            WaitFor(() => Window.m_dataGridLines.Count == 2, "the row to go");
+            Run("buttonGridSingleStep");
+            Assert.AreEqual("OK : ", Status(1));
         }
 
         [Test]

@@ -17,7 +17,7 @@ namespace GartaRel.Tests
             return Ui(() => string.Join("|", Window.m_dataGridLines.Select(l => l.Row + "," + l.CmdStr + "," + l.Addr + "," + l.Comment)));
         }
 
-        static void Open(string path, int rows)
+        public static void Open(string path, int rows)
         {
             Click("buttonFileOpen");
             AnswerFileDialog(Path.GetFullPath(path), "Open");
