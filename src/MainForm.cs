@@ -1774,12 +1774,20 @@ namespace GartaRel
                     // the index of the row just above the loop line. For "loop 3 5" on index 6,
                     // this passes 2 and 5 on each of the 5 passes.
                     driver.LoadFromGrid(m_dataGridLines, m_dataGridLines[0].Addr, first - 1, m_row - 1);
+                    while (driver.IsBusy)
+                    {
+                        Application.DoEvents();
+                    }
                 }
             }
             else
             {
                 // For a plain row only the index of the stepped row is passed, with no end index.
                 driver.LoadFromGrid(m_dataGridLines, m_dataGridLines[0].Addr, m_row, null);
+                while (driver.IsBusy)
+                {
+                    Application.DoEvents();
+                }
             }
 
             // give UI a chance to update while waiting for threads to start

@@ -209,16 +209,20 @@ namespace GartaRel.Tests
         [Test]
         public void DoubleClickStepsLoopRow()
         {
-            SetGrid("ZR", "1", "P100R", "1", "\"LOOP,2,3\"", "1", "?", "1");
+            SetGrid("ZR", "1", "P10R", "1", "\"LOOP,2,3\"", "1");
             Window.BeginInvoke(new MethodInvoker(() => Call(Window, "DataGridView_CellMouseDoubleClick", null, new DataGridViewCellMouseEventArgs(1, 0, 0, 0, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0)))));
             WaitForIdle();
             Assert.AreEqual("OK : ", Status(0));
-            Ui(() => Call(Window, "DataGridView_CellClick", null, new DataGridViewCellEventArgs(1, 2)));
-            Window.BeginInvoke(new MethodInvoker(() => Call(Window, "DataGridView_CellMouseDoubleClick", null, new DataGridViewCellMouseEventArgs(1, 2, 0, 0, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0)))));
-            WaitForIdle();
-            Assert.AreEqual("OK : ", Status(1));
             Check("checkBoxAutoRun", false);
-            Assert.AreEqual("OK : 300", Send("?"));
+            // Each step must send every pass; a pass lost to a late load shows in the position.
+            for (int step = 1; step <= 20; step++)
+            {
+                Ui(() => Call(Window, "DataGridView_CellClick", null, new DataGridViewCellEventArgs(1, 2)));
+                Window.BeginInvoke(new MethodInvoker(() => Call(Window, "DataGridView_CellMouseDoubleClick", null, new DataGridViewCellMouseEventArgs(1, 2, 0, 0, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0)))));
+                WaitForIdle();
+                Assert.AreEqual("OK : ", Status(1));
+                Assert.AreEqual("OK : " + (30 * step), Send("?"), "step " + step);
+            }
         }
     
 
