@@ -100,9 +100,11 @@ namespace GartaRel
                 {
                     ErrorLogger.Error(exception.Message + exception.StackTrace);
 
-                   // Shows the dialog from the worker thread; OK skips the bad line and Cancel
-                   // ends loading as canceled.
-                   if (MessageBox.Show(m_mainForm, "There was an error reading line " + (counter + 1) + " in the script file. If you would like to continue reading from this file, click the OK button.", "Warning", MessageBoxButtons.OKCancel) == DialogResult.OK)
+                   // Shows the dialog on the UI thread, as a second UI thread can break painting;
+                   // OK skips the bad line and Cancel ends loading as canceled.
+                   DialogResult answer = DialogResult.Cancel;
+                   m_mainForm.Invoke(new MethodInvoker(delegate { answer = MessageBox.Show(m_mainForm, "There was an error reading line " + (counter + 1) + " in the script file. If you would like to continue reading from this file, click the OK button.", "Warning", MessageBoxButtons.OKCancel); }));
+                   if (answer == DialogResult.OK)
                    {
                        continue;
                    }

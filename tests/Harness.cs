@@ -19,6 +19,7 @@ namespace GartaRel.Tests
         public static MainForm Window;
         public static string PumpPort = "/tmp/ttyPUMPtest" + Process.GetCurrentProcess().Id;
         static Process m_standIn;
+        static Thread m_ui;
         public static string StartScript, StartTotalLines, StartComLabel;
         public static int StartRows;
 
@@ -41,7 +42,7 @@ namespace GartaRel.Tests
             settings.Save();
 
             var shown = new ManualResetEvent(false);
-            var ui = new Thread(() =>
+            var ui = m_ui = new Thread(() =>
             {
                 Application.EnableVisualStyles();
                 Window = new MainForm();
@@ -61,6 +62,8 @@ namespace GartaRel.Tests
         public void Stop()
         {
             Window.BeginInvoke(new MethodInvoker(() => Application.ExitThread()));
+            // The window is gone before the test agent ends, as when Program.Main returns.
+            m_ui.Join(10000);
             m_standIn.Kill();
         }
 
