@@ -102,9 +102,7 @@ namespace GartaRel
 
                    // Shows the dialog on the UI thread, as a second UI thread can break painting;
                    // OK skips the bad line and Cancel ends loading as canceled.
-                   DialogResult answer = DialogResult.Cancel;
-                   m_mainForm.Invoke(new MethodInvoker(delegate { answer = MessageBox.Show(m_mainForm, "There was an error reading line " + (counter + 1) + " in the script file. If you would like to continue reading from this file, click the OK button.", "Warning", MessageBoxButtons.OKCancel); }));
-                   if (answer == DialogResult.OK)
+                   if ((DialogResult)m_mainForm.Invoke(new Func<DialogResult>(() => MessageBox.Show(m_mainForm, "There was an error reading line " + (counter + 1) + " in the script file. If you would like to continue reading from this file, click the OK button.", "Warning", MessageBoxButtons.OKCancel))) == DialogResult.OK)
                    {
                        continue;
                    }
