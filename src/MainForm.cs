@@ -1693,16 +1693,15 @@ namespace GartaRel
             // "verify" takes this path.
             if (m_dataGridLines[m_row].CmdStr.ToLower().Contains("verify") == true)
             {
-                // The value is the token right after the keyword, so exactly one delimiter must
-                // separate them. "verify,0" gives fields[1] = "0". "verify, 0" gives an empty
-                // fields[1], because the two delimiters in a row produce an empty field.
+                // The value is the token right after the keyword. Empty fields are dropped, so
+                // "verify,0" and "verify, 0" both give fields[1] = "0".
                 char[] delimChars = { ' ', ',', ';' };
-                String[] verifyCmdStrFields = m_dataGridLines[m_row].CmdStr.Split(delimChars);
+                String[] verifyCmdStrFields = m_dataGridLines[m_row].CmdStr.Split(delimChars, StringSplitOptions.RemoveEmptyEntries);
 
                 // Compares against the Response of the row directly above, trimmed, with the
                 // expected value trimmed and stripped of quotes. For example, a reply of "0 "
-                // matches verify "0".
-                if (m_dataGridLines[m_row - 1].Response.Trim() == verifyCmdStrFields[1].Trim().Replace("\"", ""))
+                // matches verify "0". On the first row there is none, so it fails.
+                if (m_row > 0 && m_dataGridLines[m_row - 1].Response.Trim() == verifyCmdStrFields[1].Trim().Replace("\"", ""))
                 {
                     m_dataGridLines[m_row].Status = "OK";
                 }
@@ -1733,7 +1732,7 @@ namespace GartaRel
             if (m_dataGridLines[m_row].CmdStr.ToLower().Contains("loop") == true)
             {
                 char[] delimChars = { ' ', ',', ';' };
-                String[] loopCmdStrFields = m_dataGridLines[m_row].CmdStr.Split(delimChars);
+                String[] loopCmdStrFields = m_dataGridLines[m_row].CmdStr.Split(delimChars, StringSplitOptions.RemoveEmptyEntries);
                 // The first row is a 1-based row number as shown in the Row column. Int32.Parse
                 // throws on a non-numeric value.
                 int first = Int32.Parse(loopCmdStrFields[1]);

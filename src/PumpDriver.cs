@@ -853,7 +853,7 @@ namespace GartaRel
             specialCmd = specialCmd.TrimStart('\"');
             specialCmd = specialCmd.TrimEnd('\"');
             var delimiters = new char[] { ' ', ',', ';' };
-            string[] substrings = specialCmd.Split(delimiters);  // eg LOOP, 1, 2
+            string[] substrings = specialCmd.Split(delimiters, StringSplitOptions.RemoveEmptyEntries).DefaultIfEmpty("").ToArray();  // eg LOOP, 1, 2
 
             if (substrings[0] == "LOOP")
             {
@@ -887,9 +887,9 @@ namespace GartaRel
                 }
                 int iterations = int.Parse(substrings[2]);
                 int loopStart = int.Parse(substrings[1]);
-                // Each iteration re-runs list entries loopStart-1 up to just before this LOOP's
-                // GridIndex. For example, "LOOP,2,3" on grid row 5 runs entries 1 to 3 three
-                // times. This relies on list positions matching grid rows.
+                // Each iteration re-runs the loaded rows from grid index loopStart-1 up to just
+                // before this LOOP's GridIndex. For example, "LOOP,2,3" on grid row 5 runs grid
+                // indices 1 to 3 three times; a disabled row among them is not loaded and is skipped.
                 for (int i = 0; i < iterations; i++)
                 {
                     // A user stop leaves the LOOP row incomplete; the sequential pass then ends on
@@ -921,7 +921,11 @@ namespace GartaRel
                         }
 
 
-                        PumpTransaction loopTrans = pumpTransactions[j];
+                        PumpTransaction loopTrans = pumpTransactions.Find(delegate(PumpTransaction t) { return t.GridIndex == j; });
+                        if (loopTrans == null)
+                        {
+                            continue;
+                        }
                         if (terminationIsRequested)
                         {
                             loopTrans.Status = "Terminated";
@@ -964,8 +968,8 @@ namespace GartaRel
                 {
                     PumpTransaction lastTrans = pumpTransactions[specialTrans.OrdinalPosition - 1];
                     // The expected text has been upper-cased, so a pump Response containing
-                    // lower-case letters never matches.
-                    if (lastTrans.Response.Trim() == substrings[1].Trim())
+                    // lower-case letters never matches. "VERIFY," expects an empty Response.
+                    if (lastTrans.Response.Trim() == (substrings.Length > 1 ? substrings[1] : "").Trim())
                     {
                         specialTrans.Status = "OK";
                     }
@@ -1046,8 +1050,8 @@ namespace GartaRel
         }
 
         /// <summary>
-        /// OrdinalPosition is the line's position in the grid in the all-lines and range modes, but
-        /// its position among loaded lines in the per-pump mode. GridIndex is always Row - 1.
+        /// OrdinalPosition is the line's position among the loaded lines, its index in
+        /// PumpTransactions, which VERIFY uses to find the row before it. GridIndex is always Row - 1.
         /// </summary>
         private void transLoaderWorker_DoWork(object sender, DoWorkEventArgs e)
         {
@@ -1067,7 +1071,7 @@ namespace GartaRel
                     }
                     if (line.Enabled)
                     {
-                        trans = new PumpTransaction(indx, line.Row - 1, line.CmdStr, line.Addr);
+                        trans = new PumpTransaction(pumpTransactions.Count, line.Row - 1, line.CmdStr, line.Addr);
                         pumpTransactions.Add(trans);
                     }
                 }
@@ -1100,7 +1104,7 @@ namespace GartaRel
                         }
                         if (l.Enabled)
                         {
-                            trans = new PumpTransaction(indx, l.Row - 1, l.CmdStr, l.Addr);
+                            trans = new PumpTransaction(pumpTransactions.Count, l.Row - 1, l.CmdStr, l.Addr);
                             pumpTransactions.Add(trans);
                         }
                     }

@@ -115,13 +115,15 @@ namespace GartaRel.Tests
         [Test]
         public void AutoRunRunsRowsWithVerifyAndLoop()
         {
-            SetGrid("ZR", "1", "A1500R", "1", "?", "1", "\"VERIFY,1500\"", "1", "D500R", "1", "\"LOOP,2,2\"", "1", "X", "1");
-            Ui(() => Window.m_dataGridLines[6].Enabled = false);
+            // A disabled row inside the looped block; a space after each comma.
+            SetGrid("ZR", "1", "A1500R", "1", "X", "1", "?", "1", "\"VERIFY, 1500\"", "1", "D500R", "1", "\"LOOP, 2, 2\"", "1", "X", "1");
+            Ui(() => { Window.m_dataGridLines[2].Enabled = false; Window.m_dataGridLines[7].Enabled = false; });
             Run("buttonStartGrid");
-            Assert.AreEqual("OK : 1500", Status(2));
-            Assert.AreEqual("OK : ", Status(3));
+            Assert.AreEqual(" : ", Status(2));
+            Assert.AreEqual("OK : 1500", Status(3));
             Assert.AreEqual("OK : ", Status(4));
-            Assert.AreEqual(" : ", Status(6));
+            Assert.AreEqual("OK : ", Status(5));
+            Assert.AreEqual(" : ", Status(7));
             Check("checkBoxAutoRun", false);
             Assert.AreEqual("OK : 1000", Send("?"));
         }
@@ -175,7 +177,7 @@ namespace GartaRel.Tests
         [Test]
         public void SingleStepRunsOneRowAndMovesOn()
         {
-            SetGrid("ZR", "1", "A700R", "1", "?", "1", "\"VERIFY,700\"", "1", "\"LOOP,9,2\"", "1");
+            SetGrid("ZR", "1", "A700R", "1", "?", "1", "\"VERIFY, 700\"", "1", "\"LOOP, 9, 2\"", "1");
             Ui(() => Call(Window, "DataGridView_CellClick", null, new DataGridViewCellEventArgs(1, 0)));
             for (int row = 0; row < 3; row++)
             {
