@@ -177,8 +177,9 @@ namespace GartaRel
                         }
                         else
                         {
-                            //Send the Complete event BEFORE resetting all transactions.
-                            if (AllDriversFinishedEvent != null)
+                            //Send the Complete event BEFORE resetting all transactions. Without looping
+                            //it is sent once, after the loop below.
+                            if (AllDriversFinishedEvent != null && true == runForever)
                             {
                                 AllDriversFinishedEvent(this, new EventArgs());
                             }

@@ -322,6 +322,11 @@ namespace GartaRel
         private void sequentialPumpDriverWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             BackgroundWorker w = sender as BackgroundWorker;
+            // A fault inside the worker is logged and shown, not passed off as a finished run.
+            if (e.Error != null)
+            {
+                ShowWorkerError(e.Error);
+            }
             IsBusy = false;
             IsFinished = true;
             w.Dispose();
@@ -391,6 +396,8 @@ namespace GartaRel
             if (trans.IsSpecialCommand)
             {
                 ProcessSpecialCommand(trans);
+                // An unknown special command does nothing and is passed over, as in a sequential run.
+                trans.Completed = true;
                 if (trans.StatusChanged)
                 {
                     if (PumpTransactionEvent != null)
@@ -531,10 +538,17 @@ namespace GartaRel
             }
         }
         /// <summary>
-        /// Leaves IsFinished unchanged; only the DoWork paths set it.
+        /// Leaves IsFinished unchanged unless the step failed with an exception; otherwise only the
+        /// DoWork paths set it.
         /// </summary>
         private void parallelPumpDriverWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            // A step that throws would throw again on every pass, so this driver ends here.
+            if (e.Error != null)
+            {
+                ShowWorkerError(e.Error);
+                IsFinished = true;
+            }
             IsBusy = false;
         }
 
@@ -986,6 +1000,12 @@ namespace GartaRel
         }
 
         //**************************** helpers *******************************
+
+        private void ShowWorkerError(Exception error)
+        {
+            ErrorLogger.Error(error.Message + error.StackTrace);
+            m_mainForm.BeginInvoke(new MethodInvoker(delegate { MessageBox.Show(m_mainForm, "An unexpected error has occurred, please try your operation again.", "System Error"); }));
+        }
 
         private void TerminateTransaction(PumpTransaction trans)
         {

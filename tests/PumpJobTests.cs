@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.IO;
 using System.IO.Ports;
@@ -137,6 +138,11 @@ namespace GartaRel.Tests
             Assert.AreEqual("Failed : ", Status(2));
             Assert.AreEqual(Color.Red, Ui(() => Find<DataGridView>("dataGrid").Rows[2].DefaultCellStyle.BackColor));
             Assert.AreEqual(" : ", Status(3));
+            // A fault inside the run is reported, not passed off as a finished run.
+            SetGrid("ZR", "1", "\"LOOP,A,2\"", "1");
+            Click("buttonStartGrid");
+            StringAssert.Contains("unexpected error", AnswerMessageBox("OK"));
+            WaitForIdle();
         }
 
         [Test]
@@ -167,11 +173,17 @@ namespace GartaRel.Tests
         public void AutoRunParallelInterleavesAddresses()
         {
             Check("cbRunParallel", true);
-            SetGrid("ZR", "1", "ZR", "2", "A300R", "1", "A600R", "2", "?", "1", "?", "2", "\"LOOP,1,2\"", "2");
+            SetGrid("ZR", "1", "ZR", "2", "A300R", "1", "A600R", "2", "?", "1", "?", "2", "\"LOOP,1,2\"", "2", "\"VERIFI,1\"", "1");
+            int finished = 0;
+            EventHandler count = (s, e) => finished++;
+            Dispatcher.AllDriversFinishedEvent += count;
             Run("buttonStartGrid");
+            Dispatcher.AllDriversFinishedEvent -= count;
+            Assert.AreEqual(1, finished);
             Assert.AreEqual("OK : 300", Status(4));
             Assert.AreEqual("OK : 600", Status(5));
             Assert.AreEqual("Failed : Not supported in parallel mode.", Status(6));
+            Assert.AreEqual(" : ", Status(7));
         }
 
         [Test]
