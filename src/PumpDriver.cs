@@ -721,6 +721,11 @@ namespace GartaRel
 
             while (!trans.Completed)
             {
+                if (terminationIsRequested)
+                {
+                    TerminateTransaction(trans);
+                    break;
+                }
                 PollThePump(trans);
                 if (trans.StatusChanged)
                 {

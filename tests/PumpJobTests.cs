@@ -167,6 +167,18 @@ namespace GartaRel.Tests
             WaitForIdle();
             Assert.AreEqual("Terminated : ", Status(1));
             Assert.AreEqual(" : ", Status(2));
+
+            // Terminate while a LOOP's row is still moving.
+            SetGrid("ZR", "1", "P500R", "1", "\"LOOP,2,3\"", "1");
+            int busy = 0;
+            MainForm.PumpTransactionEventHandler count = (s, e) => { if (e.GridIndex == 1 && e.Status == "Busy") Interlocked.Increment(ref busy); };
+            PumpDriver.PumpTransactionEvent += count;
+            Click("buttonStartGrid");
+            WaitFor(() => busy >= 2, "the looped move");
+            Click("buttonGridTerminate");
+            WaitForIdle();
+            PumpDriver.PumpTransactionEvent -= count;
+            Assert.AreEqual("Terminated : ", Status(1));
         }
 
         [Test]
