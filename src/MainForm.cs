@@ -829,11 +829,11 @@ namespace GartaRel
 
         /// <summary>
         /// Ignored during a run so that the step cursor, which the transaction handler moves, is
-        /// not changed by user clicks.
+        /// not changed by user clicks, and on a column header, whose row index is -1.
         /// </summary>
         private void DataGridView_CellClick(object sender, DataGridViewCellEventArgs e)
         {
-            if (m_gridIsRunning) return;
+            if (m_gridIsRunning || e.RowIndex < 0) return;
             m_row = e.RowIndex; // save row for future reference
         }
 
@@ -844,6 +844,7 @@ namespace GartaRel
         private void DataGridView_CellMouseDoubleClick(object sender, DataGridViewCellMouseEventArgs e)
         {
 
+            if (e.RowIndex < 0) return; // a column header
             if (m_dataGridLines[m_row].Enabled == false) return;
             if (m_gridIsRunning) return;
             if (e.ColumnIndex == CMD_COLUMN)
@@ -876,7 +877,17 @@ namespace GartaRel
                     }
                 }
 
-                DataGridSingleStep();
+                // Errors in the step are reported as Single Step reports them.
+                try
+                {
+                    DataGridSingleStep();
+                }
+                catch (Exception ex)
+                {
+                    var msg = "An unexpected error has occurred, please try your operation again.";
+                    ErrorLogger.Error(ex.Message + ex.StackTrace);
+                    MessageBox.Show(this, msg, "System Error");
+                }
             }
         }
 

@@ -236,6 +236,9 @@ namespace GartaRel.Tests
         public void DoubleClickStepsLoopRow()
         {
             SetGrid("ZR", "1", "P10R", "1", "\"LOOP,2,3\"", "1");
+            // A click and a double-click on the Command String header run nothing.
+            Ui(() => { Call(Window, "DataGridView_CellClick", null, new DataGridViewCellEventArgs(1, -1)); Call(Window, "DataGridView_CellMouseDoubleClick", null, new DataGridViewCellMouseEventArgs(1, -1, 0, 0, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0))); });
+            Assert.AreEqual(" : ", Status(0));
             Window.BeginInvoke(new MethodInvoker(() => Call(Window, "DataGridView_CellMouseDoubleClick", null, new DataGridViewCellMouseEventArgs(1, 0, 0, 0, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0)))));
             WaitForIdle();
             Assert.AreEqual("OK : ", Status(0));
@@ -249,6 +252,11 @@ namespace GartaRel.Tests
                 Assert.AreEqual("OK : ", Status(1));
                 Assert.AreEqual("OK : " + (30 * step), Send("?"), "step " + step);
             }
+            // A malformed LOOP row is reported as Single Step reports it; Terminate gives the buttons back.
+            Ui(() => Window.m_dataGridLines[2].CmdStr = "\"LOOP,A,3\"");
+            Window.BeginInvoke(new MethodInvoker(() => Call(Window, "DataGridView_CellMouseDoubleClick", null, new DataGridViewCellMouseEventArgs(1, 2, 0, 0, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0)))));
+            StringAssert.Contains("unexpected error", AnswerMessageBox("OK"));
+            Run("buttonGridTerminate");
         }
     
 
