@@ -288,7 +288,7 @@ namespace GartaRel
                         IsFinished = true;
                         break;
                     }
-                    if (trans.Status == "Failed")
+                    if (trans.Status == "Failed" && !trans.IsSpecialCommand)
                     {
                         if (PumpErrorEvent != null)
                         {
@@ -743,7 +743,7 @@ namespace GartaRel
         private void ProcessResponse(PumpTransaction trans, string resp)
         {
             var invalidPart = String.Empty;
-            string prevResp = trans.Response;
+            string prevResp = resp;
 
             //strip down the received value so that it starts with the SOM '/' char
             // assigns any ltrs existing ahead of SOM to InvalidPart, then strips them (makes bad resp into good one), and writes to log file.
@@ -772,8 +772,9 @@ namespace GartaRel
             }
 
             // Skips the '/' and the one address character, so value[0] is the status character. In
-            // the example above, value is "`5" + ETX.
-            var value = resp.Substring(2).ToCharArray(); 
+            // the example above, value is "`5" + ETX. A reply too short to hold a status, such as a
+            // blank line, is padded with spaces and so fails as an unknown status.
+            var value = resp.PadRight(3).Substring(2).ToCharArray(); 
             // the rest of the below code assumes the SOM char of the received resp string has been stripped off.
 
             if (value[0] == '@')  //busy
@@ -853,7 +854,7 @@ namespace GartaRel
             else                    // old program code defaulted to "!"   Command Buffer Full
             {
                 resp = "Fail:Error Code";  //If we get here we will not send acknowledgement bytes in COMM thread and pump will reissue the command until it gets a good response.
-                // prevResp is the Response held before this reply, not the reply just received.
+                // prevResp is the reply as it was received, before any stripping.
                 resp = resp + " " + value[0] + " rcv = " + prevResp;
             }
     

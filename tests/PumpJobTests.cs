@@ -274,6 +274,9 @@ namespace GartaRel.Tests
             Call(driver, "ProcessResponse", trans, "/0@\u0003\r");
             Assert.AreEqual("Busy", trans.Status);
             Assert.IsFalse(trans.Completed);
+            trans = new PumpTransaction(0, 0, "ZR", "1");
+            Call(driver, "ProcessResponse", trans, " ");
+            Assert.AreEqual("Failed", trans.Status);
         }
     }
 }
