@@ -19,8 +19,8 @@ namespace GartaRel
         bool m_comLogging = false;
        
         /// <summary>
-        /// Subscribes to static events on other classes; those events keep this form reachable
-        /// after it closes, which is why the handlers check m_formClosing.
+        /// Subscribes to static events on other classes and leaves them when it closes; events
+        /// already under way are ignored, as the handlers check m_formClosing.
         /// </summary>
         public ComMonitorForm(MainForm mainForm, ComSetupForm comSetupForm)
         {
@@ -394,6 +394,10 @@ namespace GartaRel
             // Set on every close so events still arriving from the static subscriptions are
             // ignored; DoEvents lets queued invokes finish first.
             m_formClosing = true;
+            PumpDriver.ComEvent -= new PumpDriver.ComEventHandler(ComEvent_handler);
+            ComSetupForm.ComEvent -= new ComSetupForm.ComEventHandler(ComEvent_handler);
+            MainForm.RunStateEvent -= new MainForm.RunStateEventHandler(RunStateEvent_handler);
+            MainForm.AdminModeEvent -= new MainForm.AdminModeChangedEventHandler(AdminModeChangedEvent_handler);
             Application.DoEvents();
         }
 

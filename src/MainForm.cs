@@ -141,17 +141,18 @@ namespace GartaRel
 
         /// <summary>
         /// Raised on a driver thread. The counter is shared with
-        /// Dispatcher_IterationCompletedEvent, and the label is updated through Invoke.
+        /// Dispatcher_IterationCompletedEvent, so both count with Interlocked, and the label is
+        /// updated through Invoke.
         /// </summary>
         private void PumpDriver_IterationCompletedEvent(object sender, EventArgs e)
         {
-            m_iterationsCount++;
+            Interlocked.Increment(ref m_iterationsCount);
             this.Invoke(new MethodInvoker(delegate { this.lblIterationsCount.Text = "Total iterations: " + m_iterationsCount; }));
         }
 
         private void Dispatcher_IterationCompletedEvent(object sender, EventArgs e)
         {
-            m_iterationsCount++;
+            Interlocked.Increment(ref m_iterationsCount);
             this.Invoke(new MethodInvoker(delegate { this.lblIterationsCount.Text = "Total iterations: " + m_iterationsCount; }));
         }
 

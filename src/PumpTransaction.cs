@@ -102,11 +102,15 @@ namespace GartaRel
             get { return m_cmdStr; }
             set { 
             
-                // Unlike the constructor, this tests the untrimmed value, so a leading space hides
-                // the quote, and a later value without a quote never clears the flag.
-                if (value.StartsWith("\""))
+                // As in the constructor, the quote test runs on the trimmed value, and a value
+                // without a quote clears the flag.
+                if (value.Trim().StartsWith("\""))
                 {
                     specialCommand = true;
+                }
+                else
+                {
+                    specialCommand = false;
                 }
                 m_cmdStr = value.Trim(); 
             

@@ -45,6 +45,7 @@ namespace GartaRel
             m_scriptLoader.DoWork += new DoWorkEventHandler(scriptLoader_DoWork);
             m_scriptLoader.RunWorkerCompleted +=new RunWorkerCompletedEventHandler(scriptLoader_RunWorkerCompleted);
             IsBusy = true;
+            m_canceled = false; // an earlier load may have been cancelled
             if (RunStateEvent != null)
             {
                 RunStateEvent(this, new RunStateEventArgs("file loading", m_mainForm.AdminMode));
