@@ -31,7 +31,6 @@ namespace GartaRel
         private static int CMD_COLUMN = 1;
 
         private static ComSetupForm m_formComSetup;
-        private static Thread m_comFormThread;
         private static Control m_comSettingsLabel;
         private static Control m_textBoxFileName;
         private bool m_gridIsRunning;

@@ -1087,7 +1087,6 @@ namespace GartaRel
             {
                 foreach (DataGridLine line in m_gridList)
                 {
-                    indx = indx + 1;
                     // Every 50th row pauses for 100 ms and pumps messages so the grid can redraw
                     // during long loads.
                     if ((line.Row % 50) == 0)  //to allow redrawing
@@ -1121,7 +1120,6 @@ namespace GartaRel
                     // The end index is inclusive and must be a valid index into the grid list.
                     for (int i = m_startingIndex.Value; i <= m_endingIndex.Value; i++)
                     {
-                        indx = indx + 1;
                         DataGridLine l = m_gridList[i];
                         if ((l.Row % 50) == 0)  //to allow redrawing
                         {

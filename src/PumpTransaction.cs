@@ -104,14 +104,7 @@ namespace GartaRel
             
                 // As in the constructor, the quote test runs on the trimmed value, and a value
                 // without a quote clears the flag.
-                if (value.Trim().StartsWith("\""))
-                {
-                    specialCommand = true;
-                }
-                else
-                {
-                    specialCommand = false;
-                }
+                specialCommand = value.Trim().StartsWith("\"");
                 m_cmdStr = value.Trim(); 
             
             }

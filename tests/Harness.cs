@@ -42,16 +42,16 @@ namespace GartaRel.Tests
             settings.Save();
 
             var shown = new ManualResetEvent(false);
-            var ui = m_ui = new Thread(() =>
+            m_ui = new Thread(() =>
             {
                 Application.EnableVisualStyles();
                 Window = new MainForm();
                 Window.Shown += (s, e) => Window.BeginInvoke(new MethodInvoker(() => shown.Set()));
                 Application.Run(Window);
             });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.IsBackground = true;
-            ui.Start();
+            m_ui.SetApartmentState(ApartmentState.STA);
+            m_ui.IsBackground = true;
+            m_ui.Start();
             Assert.IsTrue(shown.WaitOne(60000), "main window did not open");
             StartRows = Ui(() => Window.m_dataGridLines.Count);
             StartTotalLines = Ui(() => Find<Label>("lblTotalLines").Text);

@@ -24,6 +24,12 @@ namespace GartaRel.Tests
             Ui(() => Properties.Settings.Default.LastUsedDevAddr = addr);
         }
 
+        /// <summary>Double-clicks the Command String cell of a row, as the grid raises it.</summary>
+        static void DoubleClickCommand(int row)
+        {
+            Call(Window, "DataGridView_CellMouseDoubleClick", null, new DataGridViewCellMouseEventArgs(1, row, 0, 0, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0)));
+        }
+
         static void Check(string box, bool value)
         {
             Ui(() => Find<CheckBox>(box).Checked = value);
@@ -237,9 +243,9 @@ namespace GartaRel.Tests
         {
             SetGrid("ZR", "1", "P10R", "1", "\"LOOP,2,3\"", "1");
             // A click and a double-click on the Command String header run nothing.
-            Ui(() => { Call(Window, "DataGridView_CellClick", null, new DataGridViewCellEventArgs(1, -1)); Call(Window, "DataGridView_CellMouseDoubleClick", null, new DataGridViewCellMouseEventArgs(1, -1, 0, 0, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0))); });
+            Ui(() => { Call(Window, "DataGridView_CellClick", null, new DataGridViewCellEventArgs(1, -1)); DoubleClickCommand(-1); });
             Assert.AreEqual(" : ", Status(0));
-            Window.BeginInvoke(new MethodInvoker(() => Call(Window, "DataGridView_CellMouseDoubleClick", null, new DataGridViewCellMouseEventArgs(1, 0, 0, 0, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0)))));
+            Window.BeginInvoke(new MethodInvoker(() => DoubleClickCommand(0)));
             WaitForIdle();
             Assert.AreEqual("OK : ", Status(0));
             Check("checkBoxAutoRun", false);
@@ -247,14 +253,14 @@ namespace GartaRel.Tests
             for (int step = 1; step <= 20; step++)
             {
                 Ui(() => Call(Window, "DataGridView_CellClick", null, new DataGridViewCellEventArgs(1, 2)));
-                Window.BeginInvoke(new MethodInvoker(() => Call(Window, "DataGridView_CellMouseDoubleClick", null, new DataGridViewCellMouseEventArgs(1, 2, 0, 0, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0)))));
+                Window.BeginInvoke(new MethodInvoker(() => DoubleClickCommand(2)));
                 WaitForIdle();
                 Assert.AreEqual("OK : ", Status(1));
                 Assert.AreEqual("OK : " + (30 * step), Send("?"), "step " + step);
             }
             // A malformed LOOP row is reported as Single Step reports it; Terminate gives the buttons back.
             Ui(() => Window.m_dataGridLines[2].CmdStr = "\"LOOP,A,3\"");
-            Window.BeginInvoke(new MethodInvoker(() => Call(Window, "DataGridView_CellMouseDoubleClick", null, new DataGridViewCellMouseEventArgs(1, 2, 0, 0, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0)))));
+            Window.BeginInvoke(new MethodInvoker(() => DoubleClickCommand(2)));
             StringAssert.Contains("unexpected error", AnswerMessageBox("OK"));
             Run("buttonGridTerminate");
         }
