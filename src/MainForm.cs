@@ -172,7 +172,7 @@ namespace GartaRel
             // Set first so that PumpTransactionEvent_handler stops touching the grid before
             // termination is requested.
             m_formIsClosing = true;
-            Form comMonitor = Application.OpenForms["ComMonitorForm"] as Form;
+            Form comMonitor = Application.OpenForms["ComMonitorForm"];
             if (comMonitor != null)
             {
                 comMonitor.Close();

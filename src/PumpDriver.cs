@@ -192,11 +192,8 @@ namespace GartaRel
                 // Each pass clears Completed and the other state first; otherwise the polling loop
                 // below would skip every row already done in the earlier pass.
                 ResetAllTransactions();
-                int indx = -1;
                 foreach (PumpTransaction trans in pumpTransactions)
                 {
-                    indx = indx + 1;
-
                     if (trans.IsSpecialCommand)
                     {
                         if (terminationIsRequested)
@@ -892,7 +889,7 @@ namespace GartaRel
                 }
                 // The start row must be from 1 to the transaction count minus 1, so a loop can
                 // never start on the last row.
-                if (Convert.ToInt32(substrings[1]) >= (from t in pumpTransactions select t).Count() || Convert.ToInt32(substrings[1]) < 1)
+                if (Convert.ToInt32(substrings[1]) >= pumpTransactions.Count || Convert.ToInt32(substrings[1]) < 1)
                 {
                     specialTrans.StartTime = DateTime.Now;
                     specialTrans.LastProcessedTime = DateTime.Now;
