@@ -248,25 +248,25 @@ namespace GartaRel
         {
             try
             {
-                string temp = replaceNonPrintableChars(e.Data);
+                string printableData = replaceNonPrintableChars(e.Data);
                 // Tests the escaped text, so "Q<0D>" means Q followed by a carriage return and
                 // "@<03>" means @ followed by control code 03.
                 if (m_ignoreQueries)
                 {
-                    if (temp.Contains("Q<0D>") || temp.Contains("@<03>"))
+                    if (printableData.Contains("Q<0D>") || printableData.Contains("@<03>"))
                     {
                         return;
                     }
                 }
-                ComMonitorGridLine textBoxGridLine = new ComMonitorGridLine(e.Ticks, e.Row.ToString(), e.Type, temp);
+                ComMonitorGridLine monitorGridLine = new ComMonitorGridLine(e.Ticks, e.Row.ToString(), e.Type, printableData);
 
                 // Rows 0 and -1 appear with a blank row cell.
                 if (e.Row == 0 || e.Row == -1)
                 {
-                    textBoxGridLine.Row = "";
+                    monitorGridLine.Row = "";
                 }
 
-                gridLinesList.Add(textBoxGridLine);
+                gridLinesList.Add(monitorGridLine);
                 // Keeps the list at no more than MaxGridLines entries by dropping the oldest after
                 // each add; with a limit of 0 every new line is removed again and the line below
                 // throws.
@@ -283,11 +283,11 @@ namespace GartaRel
                     // columns.
                     if (m_mainForm.AdminMode)
                     {
-                        comLogger.Info(textBoxGridLine.Time + " " + textBoxGridLine.Row + " " + textBoxGridLine.Type + " " + textBoxGridLine.Data);
+                        comLogger.Info(monitorGridLine.Time + " " + monitorGridLine.Row + " " + monitorGridLine.Type + " " + monitorGridLine.Data);
                     }
                     else
                     {
-                        comLogger.Info(textBoxGridLine.Row + " " + textBoxGridLine.Type + " " + textBoxGridLine.Data);
+                        comLogger.Info(monitorGridLine.Row + " " + monitorGridLine.Type + " " + monitorGridLine.Data);
                     }
                 }
             }
