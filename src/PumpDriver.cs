@@ -768,8 +768,8 @@ namespace GartaRel
                 ErrorLogger.Warn("Com setting = " + Settings.Default.LastUsedComPort + ":" + Settings.Default.LastUsedBaudRate + ":Adr " + Settings.Default.LastUsedDevAddr + ". Response received with data ahead of SOM char. Data = " + invalidPart);
             }
 
-            // Skips the '/' and the one address character, so value[0] is the status character. In
-            // the example above, value is "`5" + ETX. A reply too short to hold a status, such as a
+            // Skips the '/' and the one address character, so value[0] is the status character. For
+            // the reply "/0`5" + ETX, value is "`5" + ETX. A reply too short to hold a status, such as a
             // blank line, is padded with spaces and so fails as an unknown status.
             var value = resp.PadRight(3).Substring(2).ToCharArray(); 
             // the rest of the below code assumes the SOM char of the received resp string has been stripped off.

@@ -7,7 +7,7 @@ using static GartaRel.Tests.Harness;
 namespace GartaRel.Tests
 {
     /// <summary>
-    /// Grid editing (J4): the Insert Row and Delete Row buttons and the right-click menu.
+    /// Grid editing: the Insert Row and Delete Row buttons and the right-click menu.
     /// </summary>
     public class GridEditTests
     {

@@ -8,7 +8,7 @@ using static GartaRel.Tests.Harness;
 namespace GartaRel.Tests
 {
     /// <summary>
-    /// The communication monitor, its log file and admin mode (J11, J12), with the stand-in.
+    /// The communication monitor, its log file and admin mode, with the stand-in.
     /// </summary>
     public class MonitorTests
     {

@@ -10,7 +10,7 @@ using static GartaRel.Tests.Harness;
 namespace GartaRel.Tests
 {
     /// <summary>
-    /// The jobs that talk to the pumps (J5 to J10), through the window and the pump stand-in.
+    /// The jobs that talk to the pumps, through the window and the pump stand-in.
     /// </summary>
     public class PumpJobTests
     {

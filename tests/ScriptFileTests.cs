@@ -8,7 +8,7 @@ using static GartaRel.Tests.Harness;
 namespace GartaRel.Tests
 {
     /// <summary>
-    /// Script files (J2, J3): open, save, save as, the bad-line question and cancel.
+    /// Script files: open, save, save as, the bad-line question and cancel.
     /// </summary>
     public class ScriptFileTests
     {
