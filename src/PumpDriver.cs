@@ -769,8 +769,8 @@ namespace GartaRel
             }
 
             // Skips the '/' and the one address character, so value[0] is the status character. For
-            // the reply "/0`5" + ETX, value is "`5" + ETX. A reply too short to hold a status, such as a
-            // blank line, is padded with spaces and so fails as an unknown status.
+            // the reply "/0`5" + ETX, value is "`5" + ETX. A reply too short to hold a status, such
+            // as a blank line, is padded with spaces and so fails as an unknown status.
             var value = resp.PadRight(3).Substring(2).ToCharArray(); 
             // the rest of the below code assumes the SOM char of the received resp string has been stripped off.
 
